@@ -51,7 +51,7 @@ public class CanvasScript : MonoBehaviour
 	IEnumerator _checkStartUp(System.Action action){
 		if (AdSdk.Instance == null) {
 			// The startup prefab is created only when no AdSdk exists yet.
-			GameObject.Instantiate (this._startObjPrefab);
+			DontDestroyOnLoad (GameObject.Instantiate (this._startObjPrefab));
 		}
 		while (true) {
 			if (AdSdk.Instance != null && ConfigManager.Instance != null && ConfigManager.Instance.Loaded) {
