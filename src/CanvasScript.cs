@@ -37,6 +37,13 @@ public class CanvasScript : MonoBehaviour
 			StartCoroutine("JudgeTeach");//开始游戏执行的烤机方法
 			inGame.PanelFadeOut();//点击关卡列表后页面的更换效果
 			FirstStep();//开始游戏执行的第一个方法
+
+			// Coming back from a level (PassFlag 1): the flag is cleared and the rating prompt is checked.
+			if (PlayerPrefs.GetInt("PassFlag") == 1)
+			{
+				PlayerPrefs.SetInt("PassFlag", 0);
+				JudgeAskRank();
+			}
 			
 			//判断是否需要根据存档调整关卡选择界面的offset
 			if (PlayerPrefs.GetFloat("ViewOffsetMinY") != 0 && PlayerPrefs.GetFloat("ViewOffsetMaxY") != 0)
@@ -69,6 +76,11 @@ public class CanvasScript : MonoBehaviour
 	}
 
 	private void _onVideoLoaded(bool loaded){
+		foreach (Image img in this._videoLockImages) {
+			Color c1 = img.color;
+			c1.a = loaded ? 1f : 0.5f;
+			img.color = c1;
+		}
 	}
 	// Update is called once per frame
 	void Update ()
@@ -211,8 +223,8 @@ public class CanvasScript : MonoBehaviour
 						img.enabled = true;
 						this._videoLockImages.Add (img);
 						Color c1 = img.color;
-						// Alpha shows video readiness at build time only: 1 when ready, 0.5 when
-						// not.
+						// Alpha shows video readiness: 1 when ready, 0.5 when not. _onVideoLoaded
+						// updates it on every poll.
 						if (AdSdk.Instance.isVideoReady ()) {
 							c1.a = 1f;
 						} else {
