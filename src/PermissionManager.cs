@@ -209,8 +209,8 @@ public class PermissionManager : MonoBehaviour
     {
         Debug.Log("[PermissionProvider] VerifyStorage");
 
-        // Subscriptions are never removed here; each call adds a handler, and every later result
-        // reaches all of them.
+        // Each call adds a handler; the next answer reaches every handler waiting for it once, and
+        // they are then removed.
         OnReceiveStoragePermission += action;
 
         RequestPermissions(STORAGE_REQ_CODE, PM_STORGE_NAME);
@@ -234,11 +234,18 @@ public class PermissionManager : MonoBehaviour
             pd.permision_status = 1;
             _writeToLocal();
 
-            // Invoking an event with no subscribers would throw.
-            if (OnReceiveStoragePermission != null)
-            {
-                OnReceiveStoragePermission(true);
-            }
+            _deliverStorageAnswer(true);
+        }
+    }
+
+    private static void _deliverStorageAnswer(bool granted)
+    {
+        // The waiting handlers are taken off before they run, so each answer is delivered once.
+        Action<bool> waiting = OnReceiveStoragePermission;
+        OnReceiveStoragePermission = null;
+        if (waiting != null)
+        {
+            waiting(granted);
         }
     }
 
@@ -252,10 +259,7 @@ public class PermissionManager : MonoBehaviour
             pd.permision_status = -1;
             _writeToLocal();
 
-            if (OnReceiveStoragePermission != null)
-            {
-                OnReceiveStoragePermission(false);
-            }
+            _deliverStorageAnswer(false);
         }
     }
 
