@@ -164,6 +164,11 @@ public class AdSdk : MonoBehaviour {
 	public void showFullAds(System.Action callback,string where)
 	{
 		this.FullAdCallback = callback;
+		// In the editor the test ad stands in for the host; TestAdManager.CloseFullAd calls back.
+		if (Application.isEditor) {
+			this._testAdManager.TestShowFullAd (where);
+			return;
+		}
 		AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity");
 		jo.Call ("showFullScreen",where);
@@ -195,6 +200,11 @@ public class AdSdk : MonoBehaviour {
 			Debug.LogError ("video is not loaded");
 		}
 		this.videoCb = callback;
+		// In the editor the test video stands in for the host; TestVideoAd.OnPlayEnd calls back.
+		if (Application.isEditor) {
+			this._testAdManager.TestShowVideoAd ();
+			return;
+		}
 		AndroidJavaClass jc = new AndroidJavaClass ("com.unity3d.player.UnityPlayer");
 		AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject> ("currentActivity");
 		jo.Call ("showVideoAds",where);
@@ -204,6 +214,9 @@ public class AdSdk : MonoBehaviour {
     }
 
 	public bool isVideoReady(){
+		if (Application.isEditor) {
+			return this._testAdManager.IsVideoReady ();
+		}
 		return this._videoLoaded;
 	}
 

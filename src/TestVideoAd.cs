@@ -107,9 +107,9 @@ public class TestVideoAd : MonoBehaviour
     }
 
     public bool IsVideoReady(){
-        // The integer Random.Range excludes its max, so it gives 0 to 99. With <=, a value of 0
-        // still passes 1 time in 100, and 99 or more always passes.
-        if (Random.Range (0, 100) <= this._loadProbility) {
+        // The integer Random.Range excludes its max, so it gives 0 to 99: a probability of 0 never
+        // passes and 100 always does.
+        if (Random.Range (0, 100) < this._loadProbility) {
             return true;
         }
         return false;
