@@ -23,8 +23,10 @@ public class AndroidHost : AndroidJavaObject
 
     public static AndroidHost Current { get; private set; }
 
-    // Settings: whether a rewarded video is loaded, and the user's answer to a permission request.
+    // Settings: whether a rewarded video is loaded, whether runtime permissions exist on this Android
+    // version, and the user's answer to a permission request.
     public bool VideoReady;
+    public bool NeedDynamicPermission = true;
     public bool GrantPermissions = true;
 
     // What the game did to the host and the device.
@@ -114,7 +116,7 @@ public class AndroidHost : AndroidJavaObject
             case "isVideoReady":
                 return VideoReady;
             case "NeedDynamicPermission":
-                return true;
+                return NeedDynamicPermission;
             case "GetStoragePath":
                 return Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Storage")).FullName;
             case "verifyPermissions":
