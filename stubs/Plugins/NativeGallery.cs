@@ -45,7 +45,13 @@ public static class NativeGallery
         if (PermissionSetting == Permission.Granted)
         {
             Directory.CreateDirectory(AlbumPath(album));
-            File.WriteAllBytes(Path.Combine(AlbumPath(album), fileName), bytes);
+            // Like the device's media store, a name already in the album gets a number: every save is kept.
+            string path = Path.Combine(AlbumPath(album), fileName);
+            for (int n = 1; File.Exists(path); n++)
+            {
+                path = Path.Combine(AlbumPath(album), Path.GetFileNameWithoutExtension(fileName) + " (" + n + ")" + Path.GetExtension(fileName));
+            }
+            File.WriteAllBytes(path, bytes);
         }
         return PermissionSetting;
     }
