@@ -338,8 +338,6 @@ public class InGame : MonoBehaviour
         // works only because the coroutine was started by name.
         StopCoroutine("_delayShowSkip");
         GameObject.Find("Skip").GetComponent<ToolTilePanel>().Hide();
-        // Marked as shown, so a reveal still due (BeginPlay's Invoke, the drag timer) cannot bring Help back.
-        _helpShowMark = true;
     }
 
     // Teach1场景特殊处理
