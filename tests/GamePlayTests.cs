@@ -94,6 +94,7 @@ public class GamePlayTests
         Rotater model = Enter();
         Transform piece = GameObject.Find("Piece2").transform;
         Quaternion before = piece.rotation;
+        EngineLoop.Run(5f); // the player looks at the model until the help button has come
         SolveByDragging(model.transform);
         Assert.NotEqual(before, piece.rotation);
         EngineLoop.Frame(Dt);
