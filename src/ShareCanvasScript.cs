@@ -3,7 +3,7 @@ using UnityEngine.UI;
 
 /// <summary>
 /// Share, TeachShare and Restart pages: shows the running level's entry of Resources/InputData
-/// (level N at index N-1) and fades the page in.
+/// (level N at index N-1) and fades the page in; on TeachShare it starts the share hint.
 /// </summary>
 public class ShareCanvasScript : MonoBehaviour
 {
@@ -18,8 +18,15 @@ public class ShareCanvasScript : MonoBehaviour
         GameObject.Find("Name").GetComponent<Text>().text = description.name;
         GameObject.Find("Description").GetComponent<Text>().text = description.description;
 
-        FindObjectOfType<InGame>().PanelFadeOut();
+        InGame inGame = FindObjectOfType<InGame>();
+        inGame.PanelFadeOut();
         FindObjectOfType<AudioControl>().ChangeJudgeMusic();
+
+        // TeachShare (the page with the teach hint) points at the share button after a second.
+        if (GameObject.Find("TeachPanel"))
+        {
+            inGame.StartCoroutine("MaskEnable");
+        }
     }
 
     // 打开当前关卡的wiki页面

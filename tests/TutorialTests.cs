@@ -184,9 +184,11 @@ public class TutorialTests
     {
         Begin(4);
         SolveTeach4();
-        EngineLoop.Run(3f);
+        EngineLoop.Run(4f);
         Assert.Equal("TeachShare", Play.Scene);
         Assert.Equal(1f, Play.Alpha("TeachPanel"));
+        Assert.True(GameObject.Find("Panel").GetComponent<Mask>().enabled);
+        Assert.Equal(1f, Play.Alpha("Mask") * Play.Alpha("HelpFinger") * Play.Alpha("ShareText"));
 
         Game.HideTeachPanel();
         EngineLoop.Run(1f);
