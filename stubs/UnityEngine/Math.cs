@@ -29,7 +29,6 @@ namespace UnityEngine
         }
 
         public static Vector3 zero => new Vector3(0f, 0f, 0f);
-        public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
@@ -243,10 +242,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-        public const float Deg2Rad = PI / 180f;
-        public const float Rad2Deg = 180f / PI;
-
         /// <summary>t is clamped to 0..1.</summary>
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
 
@@ -258,15 +253,6 @@ namespace UnityEngine
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
 
         public static float Clamp01(float value) => Clamp(value, 0f, 1f);
-
-        public static float Sin(float f) => (float)Math.Sin(f);
-
-        public static float Cos(float f) => (float)Math.Cos(f);
-
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
-
-        public static bool Approximately(float a, float b) =>
-            Math.Abs(b - a) < Math.Max(1e-6f * Math.Max(Math.Abs(a), Math.Abs(b)), float.Epsilon * 8);
     }
 
     /// <summary>One shared generator; InitState reseeds it.</summary>
@@ -283,12 +269,6 @@ namespace UnityEngine
         public static int Range(int minInclusive, int maxExclusive)
         {
             return maxExclusive > minInclusive ? generator.Next(minInclusive, maxExclusive) : minInclusive;
-        }
-
-        /// <summary>min..max, both included.</summary>
-        public static float Range(float minInclusive, float maxInclusive)
-        {
-            return minInclusive + (float)generator.NextDouble() * (maxInclusive - minInclusive);
         }
     }
 

@@ -203,11 +203,6 @@ namespace UnityEngine
             values[key] = value;
         }
 
-        public static bool HasKey(string key)
-        {
-            return values.ContainsKey(key);
-        }
-
         public static void DeleteAll()
         {
             values.Clear();
@@ -223,11 +218,6 @@ namespace UnityEngine
         public static void Log(object message)
         {
             Console.WriteLine(message);
-        }
-
-        public static void LogWarning(object message)
-        {
-            Console.WriteLine("Warning: " + message);
         }
 
         public static void LogError(object message)

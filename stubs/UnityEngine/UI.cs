@@ -15,11 +15,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         /// <summary>Calls the listeners in the order they were added.</summary>
         public void Invoke()
         {
