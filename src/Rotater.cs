@@ -30,6 +30,7 @@ public class Rotater : MonoBehaviour
     private InGame inGame;                      // 游戏中的通用基础功能
     private GameObject mainCamera;
     private float deltaXY;
+    private bool _helpTurning = false;  // 帮助演示的回转中
     void Awake()
     {
         checkFlag = false;          // 初始状态
@@ -126,7 +127,7 @@ public class Rotater : MonoBehaviour
                 }
                 else
                 {
-                    movingFlag = false;
+                    movingFlag = _helpTurning;
                 }
             }
 
@@ -399,6 +400,7 @@ public class Rotater : MonoBehaviour
     {
 
         // Blocks completion checks until onResetComplete clears it after the 1 s tween.
+        _helpTurning = true;
         movingFlag = true;
         iTween.RotateTo(gameObject, iTween.Hash("x", -18, "y", -20, "z", -12, "time", 1.0f
                                             , "easeType", iTween.EaseType.easeOutQuint
@@ -413,6 +415,7 @@ public class Rotater : MonoBehaviour
 
     void onResetComplete()
     {
+        _helpTurning = false;
         movingFlag = false;
     }
 

@@ -38,6 +38,8 @@ public class TeachRotater : MonoBehaviour
 
     private GameObject mainCamera;
 
+    private bool helpTurning; //帮助演示的回转中
+
     void Start()
     {
         // This must run first, because levelName chooses the input axes in Update and the starting
@@ -122,7 +124,7 @@ public class TeachRotater : MonoBehaviour
                     }
                     else
                     {
-                        movingFlag = false;
+                        movingFlag = helpTurning;
                     }
                 }
             }
@@ -161,7 +163,7 @@ public class TeachRotater : MonoBehaviour
                     }
                     else
                     {
-                        movingFlag = false;
+                        movingFlag = helpTurning;
                     }
                 }
             }
@@ -380,6 +382,7 @@ public class TeachRotater : MonoBehaviour
     {
         // movingFlag holds off the completion check during the 1s demo turn, and onResetComplete
         // clears it.
+        helpTurning = true;
         movingFlag = true;
         iTween.RotateTo(this.gameObject, iTween.Hash("x", -18, "y", -20, "z", -12, "time", 1f, "easeType", iTween.EaseType.easeOutQuint, "oncomplete", "onResetComplete"));
         for (int i = 0; i < temp.Length; i++)
@@ -401,6 +404,7 @@ public class TeachRotater : MonoBehaviour
     }
     private void onResetComplete()
     {
+        helpTurning = false;
         movingFlag = false;
     }
 

@@ -38,6 +38,8 @@ public class TeachRotater2 : MonoBehaviour
 
     private GameObject mainCamera;
 
+    private bool helpTurning; //帮助演示的回转中
+
     InGame inGame;
 
     private float deltaXY;
@@ -107,7 +109,7 @@ public class TeachRotater2 : MonoBehaviour
                         }
                         else
                         {
-                            movingFlag = false;
+                            movingFlag = helpTurning;
                         }
                     }
                     break;
@@ -139,7 +141,7 @@ public class TeachRotater2 : MonoBehaviour
                         }
                         else
                         {
-                            movingFlag = false;
+                            movingFlag = helpTurning;
                         }
                     }
                     break;
@@ -339,6 +341,7 @@ public class TeachRotater2 : MonoBehaviour
     {
         // movingFlag holds off the completion check during the demo turn until onResetComplete
         // clears it.
+        helpTurning = true;
         movingFlag = true;
         iTween.RotateTo(this.gameObject, iTween.Hash("x", -18, "y", -20, "z", -12, "time", 1f, "easeType", iTween.EaseType.easeOutQuint, "oncomplete", "onResetComplete"));
         for (int i = 0; i < temp.Length; i++)
@@ -358,6 +361,7 @@ public class TeachRotater2 : MonoBehaviour
     }
     private void onResetComplete()
     {
+        helpTurning = false;
         movingFlag = false;
     }
 
