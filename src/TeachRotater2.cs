@@ -166,8 +166,8 @@ public class TeachRotater2 : MonoBehaviour
             }
         }
 
-        // Once started, the timer keeps counting even after the puzzle is solved.
-        if (runningTime > 0)
+        // Once started, the timer counts until the puzzle is solved.
+        if (runningTime > 0 && !checkFlag)
         {
             runningTime += Time.deltaTime;  //准备判断是否该帮助模式
         }
