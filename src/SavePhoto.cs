@@ -95,12 +95,12 @@ public class SavePhoto : MonoBehaviour
 
             myInGame.ShowLayoutForShare();
 
-            // The gallery save returns a permission result; when it is not Granted the routine
-            // exits before Destroy, so the texture is not released on that path.
+            // The gallery save returns a permission result; the texture is released on both paths.
             NativeGallery.Permission permission = NativeGallery.SaveImageToGallery(screenImage.EncodeToJPG(), "PloyTravel", fileName);
             if (permission != NativeGallery.Permission.Granted)
             {
                 OutLog.Log("创建截屏文件失败");
+                Destroy(screenImage);
                 myInGame.ShowSaveErrorFeedback();
                 yield break;
             }
@@ -206,7 +206,7 @@ public class SavePhoto : MonoBehaviour
 
         new NativeShare()
                                     .AddFile(screenShotPath)
-                             .SetText("PolyTravel")
+                             .SetText(text)
                              .Share();
     }
 
@@ -284,7 +284,7 @@ public class SavePhoto : MonoBehaviour
                     {
                         new NativeShare()
                                 .AddFile(screenShotPath)
-                                .SetText("PolyTravel")
+                                .SetText(text)
                              .SetTarget("com.facebook.katana")
                              .Share();
                     }
@@ -297,7 +297,7 @@ public class SavePhoto : MonoBehaviour
                 {
                     new NativeShare()
                                 .AddFile(screenShotPath)
-                             .SetText("PolyTravel")
+                             .SetText(text)
                              .SetTarget("com.facebook.katana")
                              .Share();
                 }
