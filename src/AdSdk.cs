@@ -31,8 +31,7 @@ public class AdSdk : MonoBehaviour {
 	public const float AD_DISPEAR_TIME = 0.5f;
 
 	/// <summary>
-	/// These chance names are passed to the host as the "where" argument. CanvasScript passes the
-	/// same literals "enter_play" and "v_content_lock".
+	/// These chance names are passed to the host as the "where" argument.
 	/// </summary>
 	public const string AD_CHANCE_NAME_ENTER_PLAY = "enter_play";
 	public const string AD_CHANCE_NAME_ENTER_RESTART_PLAY = "restart_play";

@@ -136,20 +136,20 @@ public class CanvasScript : MonoBehaviour
 		// written only in the reward callback, so the level stays open after one video.
 		if (PlayerPrefs.GetInt (checkLvVideoLock) == 1) {
 			//后面的关卡内容要给视频才能解锁
-			AdSdk.Instance.SendEvent ("Reward_AD_Chance", "v_content_lock");
+			AdSdk.Instance.SendEvent ("Reward_AD_Chance", AdSdk.VAD_CHANCE_NAME_CONTENT_LOCK);
 			if (AdSdk.Instance.isVideoReady ()) {
-				AdSdk.Instance.SendEvent("Reward_AD_Ready","v_content_lock");
+				AdSdk.Instance.SendEvent("Reward_AD_Ready",AdSdk.VAD_CHANCE_NAME_CONTENT_LOCK);
 				AdSdk.Instance.showVedioAds (() => {
 					PlayerPrefs.SetInt (checkLvVideoLock, 2);
 					inGame.InGameSceneChangeWithLayout ("GamePlay");
-				}, "v_content_lock");
+				}, AdSdk.VAD_CHANCE_NAME_CONTENT_LOCK);
 			} else {				
 				DialogManager.Instance.ShowVideoUnloadedDialog ();
 			}
 		} else {
 			AdSdk.Instance.showFullAds(()=>{
 				inGame.InGameSceneChangeWithLayout ("GamePlay");
-			},"enter_play");
+			},AdSdk.AD_CHANCE_NAME_ENTER_PLAY);
 		}
 	}
 	

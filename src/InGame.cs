@@ -43,7 +43,7 @@ public class InGame : MonoBehaviour
         {
             // 切换场景
             StartCoroutine(SceneChangeWithAudioAndLayout("GamePlay"));
-        }, "restart_play");
+        }, AdSdk.AD_CHANCE_NAME_ENTER_RESTART_PLAY);
     }
 
     /// <summary>
@@ -198,8 +198,8 @@ public class InGame : MonoBehaviour
         AdSdk.Instance.showFullAds(() =>
         {
             // 切换场景
-            Invoke("Next", 0.5f);
-        }, "back_home");
+            Invoke("Next", AdSdk.AD_DISPEAR_TIME);
+        }, AdSdk.AD_CHANCE_NAME_BACK_HOME_GAME);
     }
 
 
@@ -258,7 +258,7 @@ public class InGame : MonoBehaviour
 
             // 切换场景
             StartCoroutine(SceneChangeWithAudioAndLayout("LevelSelection"));
-        }, "back_home");
+        }, AdSdk.AD_CHANCE_NAME_BACK_HOME_GAME);
     }
 
     // GamePlay/Restart/Share 场景，点击Home按钮埋点
@@ -450,10 +450,10 @@ public class InGame : MonoBehaviour
         AdSdk.Instance.SendEventAndLevel("GamePlay_Click_Tip");
         // Chance counts every request; Ready counts only the requests with a video available, so
         // the two can be compared.
-        AdSdk.Instance.SendEvent("Reward_AD_Chance", "v_show_help"); // 纯打点：Reward_AD_Chance 请求广告次数打点
+        AdSdk.Instance.SendEvent("Reward_AD_Chance", AdSdk.VAD_CHANCE_NAME_SHOW_HELP); // 纯打点：Reward_AD_Chance 请求广告次数打点
         if (AdSdk.Instance.isVideoReady())
         {
-            AdSdk.Instance.SendEvent("Reward_AD_Ready", "v_show_help"); // 纯打点：Reward_AD_Ready 有广告返回数打点
+            AdSdk.Instance.SendEvent("Reward_AD_Ready", AdSdk.VAD_CHANCE_NAME_SHOW_HELP); // 纯打点：Reward_AD_Ready 有广告返回数打点
             // The help bar is revealed only when the rewarded video callback runs.
             AdSdk.Instance.showVedioAds(() =>
             {
@@ -465,7 +465,7 @@ public class InGame : MonoBehaviour
 
                 // Started by name so HideSomeUI can stop it with StopCoroutine by name.
                 StartCoroutine("_delayShowSkip");
-            }, "v_show_help"); // 激励视频广告
+            }, AdSdk.VAD_CHANCE_NAME_SHOW_HELP); // 激励视频广告
         }
         else
         {
@@ -557,7 +557,7 @@ public class InGame : MonoBehaviour
 
         // Checks storage permission first; without it, saving runs only after the user grants it
         // in the callback, and a refusal shows the error feedback.
-        if (PermissionManager.Instance.HasPermission("android.permission.READ_EXTERNAL_STORAGE"))
+        if (PermissionManager.Instance.HasPermission(PermissionManager.PM_STORGE_NAME))
         {
             OutLog.Log("有权限，直接存");
             FindObjectOfType<SavePhoto>().Save();
@@ -908,10 +908,10 @@ public class InGame : MonoBehaviour
         StartCoroutine("PlayButtonMusic");
 
         AdSdk.Instance.SendEventAndLevel("GamePlay_Click_Skip");
-        AdSdk.Instance.SendEvent("Reward_AD_Chance", "v_skip_to_next"); // 纯打点：Reward_AD_Chance 请求广告次数打点
+        AdSdk.Instance.SendEvent("Reward_AD_Chance", AdSdk.VAD_CHANCE_NAME_SKIP_TO_NEXT); // 纯打点：Reward_AD_Chance 请求广告次数打点
         if (AdSdk.Instance.isVideoReady())
         {
-            AdSdk.Instance.SendEvent("Reward_AD_Ready", "v_skip_to_next"); // 纯打点：Reward_AD_Ready 有广告返回数打点
+            AdSdk.Instance.SendEvent("Reward_AD_Ready", AdSdk.VAD_CHANCE_NAME_SKIP_TO_NEXT); // 纯打点：Reward_AD_Ready 有广告返回数打点
             AdSdk.Instance.showVedioAds(() =>
             {
                 AdSdk.Instance.SendEventAndLevel("GamePlay_Begin_Skip");
@@ -926,7 +926,7 @@ public class InGame : MonoBehaviour
                 {
                     FindObjectOfType<TeachRotater2>().SkipPlay();
                 }
-            }, "v_skip_to_next"); // 激励视频广告
+            }, AdSdk.VAD_CHANCE_NAME_SKIP_TO_NEXT); // 激励视频广告
         }
         else
         {
