@@ -51,8 +51,7 @@ public class PermissionManager : MonoBehaviour
             if (_request == null)
             {
                 AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-                AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity");
-                _request = jo;
+                _request = jc.GetStatic<AndroidJavaObject>("currentActivity");
             }
             return _request;
         }

@@ -127,9 +127,7 @@ public class SavePhoto : MonoBehaviour
             myInGame.ShowLayoutForShare();
 
             {
-                byte[] data;
-                data = screenImage.EncodeToJPG();
-                File.WriteAllBytes(fileName, data);
+                File.WriteAllBytes(fileName, screenImage.EncodeToJPG());
                 Destroy(screenImage);
                 myInGame.SavePhotoFeedback();
             }
@@ -196,11 +194,9 @@ public class SavePhoto : MonoBehaviour
 
         myInGame.ShowLayoutForShare();
 
-        byte[] data;
-        data = screenImage.EncodeToJPG();
         // The file must be fully written before NativeShare is given its path, which is why
         // writing precedes the share call.
-        File.WriteAllBytes(screenShotPath, data);
+        File.WriteAllBytes(screenShotPath, screenImage.EncodeToJPG());
         Destroy(screenImage);
         yield return new WaitForSeconds(0.01f);
 
@@ -239,9 +235,7 @@ public class SavePhoto : MonoBehaviour
             myInGame.ShowLayoutForShare();
             
         
-            byte[] data;
-            data = screenImage.EncodeToJPG();
-            File.WriteAllBytes(screenShotPath, data);
+            File.WriteAllBytes(screenShotPath, screenImage.EncodeToJPG());
             Destroy(screenImage);
             yield return new WaitForSeconds(0.01f);
             if (appName == "instagram")

@@ -46,8 +46,7 @@ public class TeachRotater : MonoBehaviour
         // offset in RandomPositioning. The camera is looked up only for level 3, since only that
         // branch of positionChanging reads it.
         GetTeachLevelName();
-        int theLevel = levelName;
-        if (theLevel == 3)
+        if (levelName == 3)
         {
             mainCamera = GameObject.FindGameObjectWithTag("MainCamera");
         }
