@@ -253,25 +253,25 @@ public class CanvasScript : MonoBehaviour
 		}
     }
 
-	private List<int> _getLevelContentSeed(int levelno){
-		// levelno is a nation index here, matched against level_no in the config.
-		ConfigManager.LevelData configData =  ConfigManager.Instance.GetLevelDataByLevelNo(levelno);
+	private List<int> _getLevelContentSeed(int nationNum){
+		// The nation index is matched against level_no in the config.
+		ConfigManager.LevelData configData =  ConfigManager.Instance.GetLevelDataByLevelNo(nationNum);
 		if (configData == null) {
-			Debug.LogError ("找不到关卡配置： id 为：" + levelno);
+			Debug.LogError ("找不到关卡配置： id 为：" + nationNum);
 			return null;
 		}
-		List<int> customLock = ConfigManager.Instance.GetRandomContent (levelno);
+		List<int> customLock = ConfigManager.Instance.GetRandomContent (nationNum);
 		int probility = ConfigConst.Instance.VideoLockProbality;
 		// Example: 10 entries at 30 gives 3 removed, so those 3 levels get the lock. Values above
 		// 100 make RemoveRange throw.
-		int rClock = Mathf.RoundToInt (configData.content.Length * probility * 0.01f);
-		Debug.Log ("remove count ::" + rClock);
-		customLock.RemoveRange (0, rClock);
+		int removeCount = Mathf.RoundToInt (configData.content.Length * probility * 0.01f);
+		Debug.Log ("remove count ::" + removeCount);
+		customLock.RemoveRange (0, removeCount);
 		string s = "";
 		foreach (var i in customLock) {
 			s = s + i + ",";
 		}
-		Debug.Log ("current nation level:" + levelno + "[" + s + "]");
+		Debug.Log ("current nation level:" + nationNum + "[" + s + "]");
 		return customLock;
 	}
 

@@ -20,7 +20,7 @@ public class Rotater : MonoBehaviour
     public bool effect;         // 过关动画flag
     public bool movingFlag;    // 视图中Model是否有变动
     public bool helpFlag;      // 视图中的faqbox是否有变动
-    private GameObject[] temp;      // temp为所有过河之前的node组合，先从tag查找后随机
+    private GameObject[] pieces;      // pieces为所有过河之前的node组合，先从tag查找后随机
     private int rotatinBasedOnEurlerAngle;     // 是否成功
     private float horizontal;       // 视图中mouseSpeedX的值(取值范围：-1~1)
     private float Vertical;         // 视图中mouseSpeedY的值(取值范围：-1~1)
@@ -138,7 +138,7 @@ public class Rotater : MonoBehaviour
         deltaXY = CountDeltaXY();
 
         ChangeHelpRoll();
-        // temp为所有过河的小图合集
+        // pieces为所有过河的小图合集
         if (!movingFlag)
         {
             // Only checked while still, so passing through the target mid-drag does not count.
@@ -218,13 +218,13 @@ public class Rotater : MonoBehaviour
     /// </summary>
     private void StartInit()
     {
-        // 在视野中，所有的过河小图，加入temp行列，后期制作中，要打上“fish”标签。
-        temp = GameObject.FindGameObjectsWithTag("fish");
+        // 在视野中，所有的过河小图，加入pieces行列，后期制作中，要打上“fish”标签。
+        pieces = GameObject.FindGameObjectsWithTag("fish");
         //代替方法，用distance计算
-        temp = temp.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToArray();
+        pieces = pieces.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToArray();
         // mainCamera对象，需要打上“MainCamera”标签
         mainCamera = GameObject.FindGameObjectWithTag("MainCamera");
-        // Needs temp filled and sorted first; it scrambles those pieces.
+        // Needs pieces filled and sorted first; it scrambles those pieces.
         RandomPositioning();  // 随机化视线
 
         int levelName = GetRunningLv();
@@ -287,16 +287,16 @@ public class Rotater : MonoBehaviour
 
     private void RotatingChildObjects(float horizontal, float Vertical)
     {
-        //遍历每个temp对象，对其进行同步旋转（挂载节点同步）
-        for (int i = 0; i < temp.Length; i++)
+        //遍历每个pieces对象，对其进行同步旋转（挂载节点同步）
+        for (int i = 0; i < pieces.Length; i++)
         {
             // Pieces turn with the opposite sign to the parent, each about its own position.
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.up, horizontal * Time.deltaTime * rotationSensitivity);
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.right, Vertical * Time.deltaTime * rotationSensitivity);
-            // Every piece is corrected by temp[0]'s Z offset (the nearest after sorting), scaled
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.up, horizontal * Time.deltaTime * rotationSensitivity);
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.right, Vertical * Time.deltaTime * rotationSensitivity);
+            // Every piece is corrected by pieces[0]'s Z offset (the nearest after sorting), scaled
             // by deltaTime but not by sensitivity.
-            float deltaZ = transform.eulerAngles.z - temp[0].transform.eulerAngles.z;     //为了防止小图视图颠倒，在Z轴进行校准，让所有小图与main的Z轴统一
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.forward, deltaZ * Time.deltaTime);
+            float deltaZ = transform.eulerAngles.z - pieces[0].transform.eulerAngles.z;     //为了防止小图视图颠倒，在Z轴进行校准，让所有小图与main的Z轴统一
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.forward, deltaZ * Time.deltaTime);
         }
     }
 
@@ -307,11 +307,11 @@ public class Rotater : MonoBehaviour
     {
 
         float posX, posY, posZ;
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
             // Integer Range excludes the max: -8..7, so z is -0.08..0.07.
             posZ = Random.Range(-8, 8) / 100f;
-            temp[i].transform.position = new Vector3(temp[i].transform.position.x, temp[i].transform.position.y, posZ);
+            pieces[i].transform.position = new Vector3(pieces[i].transform.position.x, pieces[i].transform.position.y, posZ);
         }
         // One fixed-input call; the scramble amount depends on that frame's deltaTime and
         // rotationSensitivity.
@@ -332,11 +332,11 @@ public class Rotater : MonoBehaviour
 
                 Debug.Log("PolyTravel::Start Rotate");
 
-                for (var i = 0; i < temp.Length; i++)
+                for (var i = 0; i < pieces.Length; i++)
                 {
                     // Pieces and parent reach zero rotation over 1 s; the parent's finish triggers
                     // onObjectRotateResetComplete.
-                    iTween.RotateTo(temp[i], iTween.Hash("x", 0, "y", 0, "z", 00, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc));
+                    iTween.RotateTo(pieces[i], iTween.Hash("x", 0, "y", 0, "z", 00, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc));
                 }
 
                 iTween.RotateTo(gameObject, iTween.Hash("x", 0, "y", 0, "z", 0, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc, "oncomplete", "onObjectRotateResetComplete"));
@@ -406,9 +406,9 @@ public class Rotater : MonoBehaviour
                                             , "easeType", iTween.EaseType.easeOutQuint
                                             , "oncomplete", "onResetComplete"));
 
-        for (var i = 0; i < temp.Length; i++)
+        for (var i = 0; i < pieces.Length; i++)
         {
-            iTween.RotateTo(temp[i], iTween.Hash("x", -1, "y", 10, "z", -19, "time", 1.0f
+            iTween.RotateTo(pieces[i], iTween.Hash("x", -1, "y", 10, "z", -19, "time", 1.0f
                                                 , "easeType", iTween.EaseType.easeOutQuint));
         }
     }
@@ -421,27 +421,27 @@ public class Rotater : MonoBehaviour
 
     void onObjectRotateResetComplete()
     {
-        for (var i = 0; i < temp.Length; i++)
+        for (var i = 0; i < pieces.Length; i++)
         {
             // Pushes each piece 20% outward from the world origin in X and Y; e.g. x=2 goes to
             // 2.4.
-            iTween.MoveTo(temp[i], iTween.Hash("x", temp[i].transform.position.x * 1.2, "y", temp[i].transform.position.y * 1.2, "z", temp[i].transform.position.z, "time", 0.2f
+            iTween.MoveTo(pieces[i], iTween.Hash("x", pieces[i].transform.position.x * 1.2, "y", pieces[i].transform.position.y * 1.2, "z", pieces[i].transform.position.z, "time", 0.2f
                                                 , "easeType", iTween.EaseType.easeOutCirc));
             // Sorted thirds settle in waves with 0.2, 0.3, 0.4 s delays; e.g. 9 pieces split as
             // 0-2, 3-5, 6-8.
-            if (i < temp.Length / 3)
+            if (i < pieces.Length / 3)
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.4f
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.4f
                                                 , "easeType", iTween.EaseType.easeOutQuint, "delay", 0.2f));
             }
-            else if (i < temp.Length * 2 / 3)
+            else if (i < pieces.Length * 2 / 3)
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.5f
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.5f
                                                 , "easeType", iTween.EaseType.easeOutQuint, "delay", 0.3f));
             }
             else
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.6f
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.6f
                                                 , "easeType", iTween.EaseType.easeOutQuint, "delay", 0.4f));
             }
         }
@@ -450,8 +450,8 @@ public class Rotater : MonoBehaviour
     public void PrintRotation()
     {
         Debug.Log("eulerAngles:" + transform.eulerAngles.x + " " + transform.eulerAngles.y + " " + transform.eulerAngles.z);
-        // Reads temp[1], so at least two pieces must exist.
-        Debug.Log("ChildEulerAngles:" + temp[1].transform.eulerAngles.x + " " + temp[1].transform.eulerAngles.y + " " + temp[1].transform.eulerAngles.z);
+        // Reads pieces[1], so at least two pieces must exist.
+        Debug.Log("ChildEulerAngles:" + pieces[1].transform.eulerAngles.x + " " + pieces[1].transform.eulerAngles.y + " " + pieces[1].transform.eulerAngles.z);
     }
 
     private int GetRunningLv()

@@ -10,7 +10,7 @@ using System.Linq;
 /// <summary>
 /// Drives the first tutorial puzzle. Dragging turns this object one way and every "fish" piece the
 /// other way. The level is solved once this object's Euler angles come within tolerance of the
-/// nearest piece, temp[0], and the success sequence then runs once.
+/// nearest piece, pieces[0], and the success sequence then runs once.
 /// </summary>
 public class TeachRotater : MonoBehaviour
 {
@@ -21,7 +21,7 @@ public class TeachRotater : MonoBehaviour
     public bool checkComplete; //是否开始完成游戏所有的效果
     public bool effect; //处在完成游戏效果状态
     public bool movingFlag; //是否回转过
-    private GameObject[] temp; //存储元件 fish :: which contains axis 
+    private GameObject[] pieces; //存储元件 fish :: which contains axis 
     private int rotatinBasedOnEurlerAngle; //根据欧拉角旋转为1 根据四色旋转为2
     private int levelName; //当前的关卡名
     private float horizontal; //鼠标水平方向上的动作
@@ -51,7 +51,7 @@ public class TeachRotater : MonoBehaviour
             mainCamera = GameObject.FindGameObjectWithTag("MainCamera");
         }
 
-        // This fills temp. Update and isComplete read temp[0] every frame, so the scene needs at
+        // This fills pieces. Update and isComplete read pieces[0] every frame, so the scene needs at
         // least one object tagged "fish".
         RandomPositioning();
         FindObjectOfType<AudioControl>().ChangeJudgeMusic();
@@ -188,17 +188,17 @@ public class TeachRotater : MonoBehaviour
 
     void RotatingChildObjects(float horizontal, float Vertical)
     {
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
             // Pieces turn about their own centres by the raw drag, while positionChanging turns
             // this object by the negated drag.
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.up, horizontal * Time.deltaTime * rotationSensitivity);
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.right, Vertical * Time.deltaTime * rotationSensitivity);
-            // This is recomputed for each piece, so every piece after the first uses temp[0]'s
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.up, horizontal * Time.deltaTime * rotationSensitivity);
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.right, Vertical * Time.deltaTime * rotationSensitivity);
+            // This is recomputed for each piece, so every piece after the first uses pieces[0]'s
             // angle after it has already been turned this frame. The z correction scales by
             // deltaTime only, not by sensitivity.
-            float z_rol = this.transform.eulerAngles.z - temp[0].transform.eulerAngles.z;
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.forward, z_rol * Time.deltaTime);
+            float z_rol = this.transform.eulerAngles.z - pieces[0].transform.eulerAngles.z;
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.forward, z_rol * Time.deltaTime);
         }
     }
 
@@ -209,9 +209,9 @@ public class TeachRotater : MonoBehaviour
     /// </summary>
     bool isComplete()
     {
-        float minus_x = System.Math.Abs(this.transform.eulerAngles.x - temp[0].transform.eulerAngles.x);
-        float minus_y = System.Math.Abs(this.transform.eulerAngles.y - temp[0].transform.eulerAngles.y);
-        float minus_z = System.Math.Abs(this.transform.eulerAngles.z - temp[0].transform.eulerAngles.z);
+        float minus_x = System.Math.Abs(this.transform.eulerAngles.x - pieces[0].transform.eulerAngles.x);
+        float minus_y = System.Math.Abs(this.transform.eulerAngles.y - pieces[0].transform.eulerAngles.y);
+        float minus_z = System.Math.Abs(this.transform.eulerAngles.z - pieces[0].transform.eulerAngles.z);
         minus_x = minus_x > 180 ? (360 - minus_x) : minus_x;
         minus_y = minus_y > 180 ? (360 - minus_y) : minus_y;
         minus_z = minus_z > 180 ? (360 - minus_z) : minus_z;
@@ -233,10 +233,10 @@ public class TeachRotater : MonoBehaviour
         {
             this.transform.RotateAround(this.transform.position, Vector3.up + Vector3.right, -horizontal * Time.deltaTime * rotationSensitivity);
 
-            Quaternion targetRotate = Quaternion.LookRotation(mainCamera.transform.position - temp[0].transform.position);
-            for (int i = 0; i < temp.Length; i++)
+            Quaternion targetRotate = Quaternion.LookRotation(mainCamera.transform.position - pieces[0].transform.position);
+            for (int i = 0; i < pieces.Length; i++)
             {
-                temp[i].transform.rotation = Quaternion.Lerp(temp[i].transform.rotation, targetRotate, Time.deltaTime * rotationSensitivity);
+                pieces[i].transform.rotation = Quaternion.Lerp(pieces[i].transform.rotation, targetRotate, Time.deltaTime * rotationSensitivity);
             }
 
             return;
@@ -254,15 +254,15 @@ public class TeachRotater : MonoBehaviour
         float origin_h = 0;
         float origin_v = 0;
 
-        temp = GameObject.FindGameObjectsWithTag("fish");      //find LineObjects(fish)  
-        // Pieces are kept nearest first, so temp[0], the reference for completion and z
+        pieces = GameObject.FindGameObjectsWithTag("fish");      //find LineObjects(fish)  
+        // Pieces are kept nearest first, so pieces[0], the reference for completion and z
         // correction, is the closest piece.
-        temp = temp.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToArray();
-        for (int i = 0; i < temp.Length; i++)  //different z position
+        pieces = pieces.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToArray();
+        for (int i = 0; i < pieces.Length; i++)  //different z position
         {
             // The int overload excludes its upper bound, so z lies between -0.08 and 0.07.
             z_pos_rdm = Random.Range(-8, 8) / 100.0f;
-            temp[i].transform.position = new Vector3(temp[i].transform.position.x, temp[i].transform.position.y, (z_pos_rdm));
+            pieces[i].transform.position = new Vector3(pieces[i].transform.position.x, pieces[i].transform.position.y, (z_pos_rdm));
         }
 
         switch (levelName)
@@ -290,9 +290,9 @@ public class TeachRotater : MonoBehaviour
         {
             if (rotatinBasedOnEurlerAngle == 1)
             {
-                for (int i = 0; i < temp.Length; i++)
+                for (int i = 0; i < pieces.Length; i++)
                 {
-                    iTween.RotateTo(temp[i], iTween.Hash("x", 0, "y", 0, "z", 0, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc));
+                    iTween.RotateTo(pieces[i], iTween.Hash("x", 0, "y", 0, "z", 0, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc));
                 }
                 // iTween calls the method with this name when the turn finishes, so renaming it
                 // stops the burst.
@@ -324,26 +324,26 @@ public class TeachRotater : MonoBehaviour
     }
 
     /// <summary>
-    /// Pieces spread 1.2× outward in x and y, then settle in three tiers. Because temp is sorted
+    /// Pieces spread 1.2× outward in x and y, then settle in three tiers. Because pieces is sorted
     /// nearest first, the inner tier is quickest. With 9 pieces, indices 0–2 take 0.4s after 0.2s,
     /// 3–5 take 0.5s after 0.3s, and 6–8 take 0.6s after 0.4s.
     /// </summary>
     private void onObjectRotateResetComplete()
     {
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
-            iTween.MoveTo(temp[i], iTween.Hash("x", temp[i].transform.position.x * 1.2, "y", temp[i].transform.position.y * 1.2, "z", temp[i].transform.position.z, "time", 0.2f, "easeType", iTween.EaseType.easeOutCirc));
-            if (i < temp.Length / 3)
+            iTween.MoveTo(pieces[i], iTween.Hash("x", pieces[i].transform.position.x * 1.2, "y", pieces[i].transform.position.y * 1.2, "z", pieces[i].transform.position.z, "time", 0.2f, "easeType", iTween.EaseType.easeOutCirc));
+            if (i < pieces.Length / 3)
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.4f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.2f));
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.4f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.2f));
             }
-            else if (i < temp.Length * 2 / 3)
+            else if (i < pieces.Length * 2 / 3)
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.5f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.3f));
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.5f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.3f));
             }
             else
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.6f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.4f));
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.6f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.4f));
             }
         }
     }
@@ -384,9 +384,9 @@ public class TeachRotater : MonoBehaviour
         helpTurning = true;
         movingFlag = true;
         iTween.RotateTo(this.gameObject, iTween.Hash("x", -18, "y", -20, "z", -12, "time", 1f, "easeType", iTween.EaseType.easeOutQuint, "oncomplete", "onResetComplete"));
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
-            iTween.RotateTo(temp[i], iTween.Hash("x", -1, "y", 10, "z", -19, "time", 1f, "easeType", iTween.EaseType.easeOutQuint));
+            iTween.RotateTo(pieces[i], iTween.Hash("x", -1, "y", 10, "z", -19, "time", 1f, "easeType", iTween.EaseType.easeOutQuint));
         }
 
     }

@@ -21,7 +21,7 @@ public class TeachRotater2 : MonoBehaviour
     public bool effect; //处在完成游戏效果状态
     public bool movingFlag; //是否回转过
     public bool helpFlag; //是否帮忙演示的动画已经开始了
-    private GameObject[] temp; //存储元件 fish :: which contains axis 
+    private GameObject[] pieces; //存储元件 fish :: which contains axis 
     private int rotatinBasedOnEurlerAngle; //根据欧拉角旋转为1 根据四色旋转为2
     private int levelName; //当前的关卡名
     private float horizontal; //鼠标水平方向上的动作
@@ -183,12 +183,12 @@ public class TeachRotater2 : MonoBehaviour
     /*====================================启动游戏判断=======================================*/
     void RotatingChildObjects(float horizontal, float Vertical)
     {
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.up, horizontal * Time.deltaTime * rotationSensitivity);
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.right, Vertical * Time.deltaTime * rotationSensitivity);
-            float z_rol = this.transform.eulerAngles.z - temp[0].transform.eulerAngles.z;
-            temp[i].transform.RotateAround(temp[i].transform.position, Vector3.forward, z_rol * Time.deltaTime);
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.up, horizontal * Time.deltaTime * rotationSensitivity);
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.right, Vertical * Time.deltaTime * rotationSensitivity);
+            float z_rol = this.transform.eulerAngles.z - pieces[0].transform.eulerAngles.z;
+            pieces[i].transform.RotateAround(pieces[i].transform.position, Vector3.forward, z_rol * Time.deltaTime);
         }
     }
 
@@ -234,12 +234,12 @@ public class TeachRotater2 : MonoBehaviour
 
         // Pieces are kept nearest first, as the three-tier settle in onObjectRotateResetComplete
         // relies on that order.
-        temp = GameObject.FindGameObjectsWithTag("fish");      //find LineObjects(fish)  
-        temp = temp.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToArray();
-        for (int i = 0; i < temp.Length; i++)  //different z position
+        pieces = GameObject.FindGameObjectsWithTag("fish");      //find LineObjects(fish)  
+        pieces = pieces.OrderBy(x => Vector3.Distance(transform.position, x.transform.position)).ToArray();
+        for (int i = 0; i < pieces.Length; i++)  //different z position
         {
             z_pos_rdm = Random.Range(-8, 8) / 100.0f;
-            temp[i].transform.position = new Vector3(temp[i].transform.position.x, temp[i].transform.position.y, (z_pos_rdm));
+            pieces[i].transform.position = new Vector3(pieces[i].transform.position.x, pieces[i].transform.position.y, (z_pos_rdm));
         }
 
         // This uses integer division. 100..179 over 18 gives 5..9, and 300..319 over 18 gives
@@ -257,9 +257,9 @@ public class TeachRotater2 : MonoBehaviour
         {
             if (rotatinBasedOnEurlerAngle == 1)
             {
-                for (int i = 0; i < temp.Length; i++)
+                for (int i = 0; i < pieces.Length; i++)
                 {
-                    iTween.RotateTo(temp[i], iTween.Hash("x", 0, "y", 0, "z", 0, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc));
+                    iTween.RotateTo(pieces[i], iTween.Hash("x", 0, "y", 0, "z", 0, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc));
                 }
                 iTween.RotateTo(this.gameObject, iTween.Hash("x", 0, "y", 0, "z", 0, "time", 1.0f, "easeType", iTween.EaseType.easeOutCirc, "oncomplete", "onObjectRotateResetComplete"));
             }
@@ -290,20 +290,20 @@ public class TeachRotater2 : MonoBehaviour
 
     private void onObjectRotateResetComplete()
     {
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
-            iTween.MoveTo(temp[i], iTween.Hash("x", temp[i].transform.position.x * 1.2, "y", temp[i].transform.position.y * 1.2, "z", temp[i].transform.position.z, "time", 0.2f, "easeType", iTween.EaseType.easeOutCirc));
-            if (i < temp.Length / 3)
+            iTween.MoveTo(pieces[i], iTween.Hash("x", pieces[i].transform.position.x * 1.2, "y", pieces[i].transform.position.y * 1.2, "z", pieces[i].transform.position.z, "time", 0.2f, "easeType", iTween.EaseType.easeOutCirc));
+            if (i < pieces.Length / 3)
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.4f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.2f));
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.4f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.2f));
             }
-            else if (i < temp.Length * 2 / 3)
+            else if (i < pieces.Length * 2 / 3)
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.5f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.3f));
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.5f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.3f));
             }
             else
             {
-                iTween.MoveFrom(temp[i], iTween.Hash("x", temp[i].transform.position.x, "y", temp[i].transform.position.y, "z", temp[i].transform.position.z, "time", 0.6f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.4f));
+                iTween.MoveFrom(pieces[i], iTween.Hash("x", pieces[i].transform.position.x, "y", pieces[i].transform.position.y, "z", pieces[i].transform.position.z, "time", 0.6f, "easeType", iTween.EaseType.easeOutQuint, "delay", 0.4f));
             }
         }
     }
@@ -344,9 +344,9 @@ public class TeachRotater2 : MonoBehaviour
         helpTurning = true;
         movingFlag = true;
         iTween.RotateTo(this.gameObject, iTween.Hash("x", -18, "y", -20, "z", -12, "time", 1f, "easeType", iTween.EaseType.easeOutQuint, "oncomplete", "onResetComplete"));
-        for (int i = 0; i < temp.Length; i++)
+        for (int i = 0; i < pieces.Length; i++)
         {
-            iTween.RotateTo(temp[i], iTween.Hash("x", -1, "y", 10, "z", -19, "time", 1f, "easeType", iTween.EaseType.easeOutQuint));
+            iTween.RotateTo(pieces[i], iTween.Hash("x", -1, "y", 10, "z", -19, "time", 1f, "easeType", iTween.EaseType.easeOutQuint));
         }
 
     }
